@@ -180,13 +180,13 @@ public class LevelController : MonoBehaviour
         switch (Level)
         {
             case 0:
-                Mathf.Min(levelObstacles, 50);
+                levelObstacles = Mathf.Min(levelObstacles, 50);
                 break;
             case 1:
-                Mathf.Min(levelObstacles, 60);
+                levelObstacles = Mathf.Min(levelObstacles, 60);
                 break;
             case 2:
-                Mathf.Min(levelObstacles, 70);
+                levelObstacles = Mathf.Min(levelObstacles, 70);
                 break;
         }
 

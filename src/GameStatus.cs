@@ -1,0 +1,4 @@
+public class GameStatus
+{
+    public static bool fromBack;
+}
