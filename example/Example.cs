@@ -46,7 +46,7 @@ public static class Example
         foreach (var c in Object.FindObjectsOfType<MonoBehaviour>())
         {
             var m = c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-            if (m == null)
+            if (m == null || m.GetParameters().Any(p => p.ParameterType != typeof(bool)))
                 continue;
             m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { value });
             return true;

@@ -24,11 +24,6 @@ namespace UnityEngine
                 Object.DestroyNow(g);
             Time.time = 0;
             next = null;
-            destroys.Clear();
-            routines.Clear();
-            contacts.Clear();
-            Input.down.Clear();
-            Input.up.Clear();
             Load(0);
         }
 
