@@ -136,11 +136,13 @@ public class LevelController : MonoBehaviour
 
     public void NextLevel()
     {
+        currentPlayTime = playTime;
         SceneManager.LoadScene("SplashScene");
     }
 
     public void Return()
     {
+        currentPlayTime = playTime;
         SceneManager.LoadScene("SplashScene");
     }
 
@@ -197,6 +199,7 @@ public class LevelController : MonoBehaviour
             GameStatus.fromBack = true;
             FadeImage.DOFade(1, 1);
             completeImg.gameObject.SetActive(true);
+            playing = false;
         }
     }
 

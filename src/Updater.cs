@@ -25,6 +25,7 @@ public class Updater : MonoBehaviour
             {
                 GameObject updaterObject = new GameObject("Updater");
                 updaterObject.AddComponent<Updater>();
+                DontDestroyOnLoad(updaterObject);
             }
             return _instance;
         }

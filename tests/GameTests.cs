@@ -45,8 +45,9 @@ public class GameTests
         Updater.onUpdate += count;
         Example.Start(false, "rewarded-video");
         Engine.Frame();
+        Engine.Frame();
         Updater.onUpdate -= count;
-        Assert.Equal(1, updates);
+        Assert.Equal(2, updates);
         Assert.Equal("Level0", Engine.scene);
     }
 
@@ -135,6 +136,7 @@ public class GameTests
         var level = Play(true);
         var car = level.Dino.GetComponent<CarMovement>();
         var camera = car.Cameras[0].transform;
+        level.Dino.transform.position = new Vector3(20, 0, 0);
         Run("click Throttle true", "wait 1", "click Boost", "click SwitchCamera", "wait 2");
         Assert.InRange(car.MovSpeed, 31.5f, 32.5f);
         Assert.Equal(-10.5f, camera.localPosition.z, 2);
@@ -179,7 +181,7 @@ public class GameTests
         Assert.InRange(float.Parse(level.scoreText.text), 10, 29);
         Assert.Equal("1/5", level.counterText.text);
         Run("down O", "wait 1");
-        Assert.True(level.completeImg.gameObject.activeSelf && GameStatus.fromBack);
+        Assert.True(level.completeImg.gameObject.activeSelf && GameStatus.fromBack && !level.playing);
         Assert.Equal(1, level.FadeImage.color.a, 3);
         Assert.EndsWith("sound: boost 0.35\nsound: alarma 1\nsound: motor 1 stop", Sounds());
     }
@@ -239,7 +241,7 @@ public class GameTests
             var finish = leave.Contains("Escape") || leave.Contains("Finish");
             Assert.Equal("SplashScene", Engine.scene);
             Assert.Equal(finish, GameStatus.fromBack);
-            Assert.Equal(finish, LevelController.currentPlayTime > 99);
+            Assert.True(LevelController.currentPlayTime > 99);
             Assert.Equal(finish, Sounds().Contains("sound: motor 1 stop"));
         }
     }
