@@ -212,42 +212,42 @@ public class LevelController : MonoBehaviour
         taxiRotList = new List<GameObject>();
         for (int l = 0; l < coche1qty; l++)
         {
-            GameObject pilivitando = Instantiate(coche1);
-            pilivitando.SetActive(false);
-            pilivitando.transform.parent = transform;
-            coche1RotList.Add(pilivitando);
+            GameObject item = Instantiate(coche1);
+            item.SetActive(false);
+            item.transform.parent = transform;
+            coche1RotList.Add(item);
         }
 
         for (int l = 0; l < coche2qty; l++)
         {
-            GameObject pilivitando = Instantiate(coche2);
-            pilivitando.SetActive(false);
-            pilivitando.transform.parent = transform;
-            coche2RotList.Add(pilivitando);
+            GameObject item = Instantiate(coche2);
+            item.SetActive(false);
+            item.transform.parent = transform;
+            coche2RotList.Add(item);
         }
 
         for (int l = 0; l < coche3qty; l++)
         {
-            GameObject pilivitando = Instantiate(coche3);
-            pilivitando.SetActive(false);
-            pilivitando.transform.parent = transform;
-            coche3RotList.Add(pilivitando);
+            GameObject item = Instantiate(coche3);
+            item.SetActive(false);
+            item.transform.parent = transform;
+            coche3RotList.Add(item);
         }
 
         for (int l = 0; l < coche4qty; l++)
         {
-            GameObject pilivitando = Instantiate(coche4);
-            pilivitando.SetActive(false);
-            pilivitando.transform.parent = transform;
-            coche4RotList.Add(pilivitando);
+            GameObject item = Instantiate(coche4);
+            item.SetActive(false);
+            item.transform.parent = transform;
+            coche4RotList.Add(item);
         }
 
         for (int l = 0; l < taxiqty; l++)
         {
-            GameObject pilivitando = Instantiate(taxi);
-            pilivitando.SetActive(false);
-            pilivitando.transform.parent = transform;
-            taxiRotList.Add(pilivitando);
+            GameObject item = Instantiate(taxi);
+            item.SetActive(false);
+            item.transform.parent = transform;
+            taxiRotList.Add(item);
         }
     }
 
