@@ -157,9 +157,9 @@ public class DinoMovement : MonoBehaviour
     public void FixedUpdate()
     {
         if (MovSpeed == 0) return;
-        var calculatedVelocity = transform.position + transform.forward * MovSpeed * Time.fixedDeltaTime;
+        var newPosition = transform.position + transform.forward * MovSpeed * Time.fixedDeltaTime;
 
-        _rigidbody.MovePosition(calculatedVelocity);
+        _rigidbody.MovePosition(newPosition);
     }
 
     public void LateUpdate()
@@ -180,9 +180,9 @@ public class DinoMovement : MonoBehaviour
                 desiredRot += rotSpeed * Time.deltaTime;
         }
 
-        var currentRotation =
+        var desiredRotation =
             Quaternion.Euler(transform.eulerAngles.x, desiredRot, transform.eulerAngles.z);
-        transform.rotation = Quaternion.Lerp(transform.rotation, currentRotation, Time.deltaTime * damping);
+        transform.rotation = Quaternion.Lerp(transform.rotation, desiredRotation, Time.deltaTime * damping);
     }
 
     public void Throttle(bool pressed)
